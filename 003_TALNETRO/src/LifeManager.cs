@@ -4,7 +4,6 @@ using System.Text;
 using UnityEngine;
 using TALNETRO;
 using Random = UnityEngine.Random;
-using UnityEngine.SocialPlatforms;
 using Facebook.Unity;
 
 /// <summary>

@@ -4,7 +4,6 @@ namespace LanlaTix
     using System.Collections;
     using System.Collections.Generic;
     using System.Security.Cryptography;
-    using System.Runtime.Remoting.Messaging;
     using UnityEngine;
     using UnityEngine.Analytics;
     using Newtonsoft.Json;
@@ -796,6 +795,220 @@ namespace LanlaTix
             {
                 OnCallFailed(_restType, false);
             }
+        }
+    }
+
+    /// <summary>
+    /// Device login with the device id and its secret. Code 0 stores the four credentials before
+    /// the success callback runs; any other code is a refusal.
+    /// </summary>
+    public class Login : NetworkRequest
+    {
+        public Login(REST restType, string url, bool needToken = false) : base(restType, url, needToken)
+        {
+        }
+
+        protected override void Initialize()
+        {
+            AddField("deviceId", NetworkCommunication.Instance.GetUniqueIdentifier());
+            AddField("secret", GetSecret());
+        }
+
+        protected override void ResponseStatus200()
+        {
+            if (_responseCode == 0)
+            {
+                Dictionary<string, string> credentials = JsonConvert.DeserializeObject<Dictionary<string, string>>(_responseData);
+                NetworkID.UserID = credentials["userId"];
+                NetworkID.UserAccessToken = credentials["accessToken"];
+                NetworkID.AppID = credentials["appId"];
+                NetworkID.AppToken = credentials["appToken"];
+                if (OnCallSucceed != null)
+                {
+                    OnCallSucceed(_restType, _responseData);
+                }
+            }
+            else
+            {
+                LoginEmailFailed();
+            }
+        }
+
+        protected override void ResponseStatus412()
+        {
+            LoginEmailFailed();
+        }
+
+        protected override void ResponseStatusFailed()
+        {
+            RetryCall();
+        }
+    }
+
+    /// <summary>
+    /// Success only on code 0, with the version the server holds. Other codes are retried.
+    /// </summary>
+    public class CheckVersion : NetworkRequest
+    {
+        public CheckVersion(REST restType, string url, bool needToken = true) : base(restType, url, needToken)
+        {
+        }
+
+        protected override void Initialize()
+        {
+            AddField("platform", Constants.PLATFORM);
+        }
+
+        protected override void ResponseStatus200()
+        {
+            if (_responseCode == 0)
+            {
+                if (OnCallSucceed != null)
+                {
+                    OnCallSucceed(_restType, _responseData);
+                }
+            }
+            else
+            {
+                RetryCall();
+            }
+        }
+
+        protected override void ResponseStatus412()
+        {
+            RetryCall();
+        }
+
+        protected override void ResponseStatusFailed()
+        {
+            RetryCall();
+        }
+    }
+
+    /// <summary>
+    /// A call that succeeds only on code 0; any other answer, and no answer, fails with false,
+    /// without a popup.
+    /// </summary>
+    public abstract class QuietRequest : NetworkRequest
+    {
+        public QuietRequest(REST restType, string url, bool needToken) : base(restType, url, needToken)
+        {
+        }
+
+        protected override void ResponseStatus200()
+        {
+            if (_responseCode == 0)
+            {
+                if (OnCallSucceed != null)
+                {
+                    OnCallSucceed(_restType, _responseData);
+                }
+            }
+            else
+            {
+                ResponseStatusFailed();
+            }
+        }
+
+        protected override void ResponseStatus412()
+        {
+            ResponseStatusFailed();
+        }
+
+        protected override void ResponseStatusFailed()
+        {
+            if (OnCallFailed != null)
+            {
+                OnCallFailed(_restType, false);
+            }
+        }
+
+        protected override void ResponseStatusNoInternet()
+        {
+            if (OnCallFailed != null)
+            {
+                OnCallFailed(_restType, false);
+            }
+        }
+    }
+
+    public class AddAppBonusCredit : QuietRequest
+    {
+        private string _gameName;
+        private string _eventId;
+        private int _count;
+        private string _code;
+
+        public AddAppBonusCredit(REST restType, string url, string gameName, string eventId, int count, string code, bool needToken = true) : base(restType, url, needToken)
+        {
+            _gameName = gameName;
+            _eventId = eventId;
+            _count = count;
+            _code = code;
+        }
+
+        protected override void Initialize()
+        {
+            AddField("gameName", _gameName);
+            AddField("eventId", _eventId);
+            AddField("count", _count.ToString());
+            AddField("code", _code);
+        }
+    }
+
+    /// <summary>
+    /// Sends the issue500 line of a call the server answered unexpectedly; being quiet, a report
+    /// never shows a popup or reports itself.
+    /// </summary>
+    public class SecondaryBackup : QuietRequest
+    {
+        private string _issue;
+
+        public SecondaryBackup(REST restType, string url, string issue, bool needToken = true) : base(restType, url, needToken)
+        {
+            _issue = issue;
+        }
+
+        protected override void Initialize()
+        {
+            AddField("issue", _issue);
+        }
+    }
+
+    /// <summary>
+    /// Connection probe without credentials.
+    /// </summary>
+    public class CheckConnection : QuietRequest
+    {
+        public CheckConnection(REST restType, string url, bool needToken = false) : base(restType, url, needToken)
+        {
+        }
+
+        protected override void Initialize()
+        {
+        }
+    }
+
+    /// <summary>
+    /// The mini-game's score and its progress string; success carries the progress the server
+    /// keeps, and a failure leaves the game over screen as it is.
+    /// </summary>
+    public class SubmitScore : QuietRequest
+    {
+        private int _score;
+        private string _progress;
+
+        public SubmitScore(REST restType, string url, int score, string progress, bool needToken = true) : base(restType, url, needToken)
+        {
+            _score = score;
+            _progress = progress;
+        }
+
+        protected override void Initialize()
+        {
+            AddField("gameId", ExclusiveConstants.MINIGAME_ID);
+            AddField("score", _score.ToString());
+            AddField("progress", _progress);
         }
     }
 }

@@ -173,7 +173,7 @@ namespace TALNETRO
             {
                 if(NetworkListener.Instance.AbleToConnectWithNetwork(false))
                 {
-                    return Constants.APP_BONUS_CREDIT;
+                    return ExclusiveConstants.APP_BONUS_CREDIT;
                 }
                 else
                 {
@@ -253,7 +253,7 @@ namespace TALNETRO
         {
             bool bNeedToUpdateTicket = false;
 
-            if(Constants.APP_BONUS_CREDIT > 0)
+            if(ExclusiveConstants.APP_BONUS_CREDIT > 0)
             {
                 // Recording id 18 comes before the balance change and gates it: a second success
                 // callback finds 18 already present, gets false, and adds no second bonus.
@@ -265,7 +265,7 @@ namespace TALNETRO
                     // again with the same two keys. For example, 100 with an APP_BONUS_CREDIT of
                     // 50 is stored as the encrypted form of 150.
                     long previousValue = Encryption.DecryptLong("<ENCRYPTION_KEY>", "<APP_KEY>", PlayerProfile.DrawPoints);
-                    long newValue = previousValue + Constants.APP_BONUS_CREDIT;
+                    long newValue = previousValue + ExclusiveConstants.APP_BONUS_CREDIT;
                     PlayerProfile.DrawPoints = Encryption.Encrypt("<ENCRYPTION_KEY>", "<APP_KEY>", newValue);
                     ForegroundManager.Instance.stripPanel.UpdateTicketOnly (true);
 					ForegroundManager.Instance.stripPanel.UpdateLevelBar();
