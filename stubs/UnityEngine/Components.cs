@@ -41,10 +41,11 @@ namespace UnityEngine
 		public float alpha { get; set; } = 1f;
 	}
 
-	/// <summary>Nothing is animated.</summary>
+	/// <summary>Nothing is animated; the state last asked for is kept (for tests).</summary>
 	public class Animator : Behaviour
 	{
-		public void Play(string stateName) { }
+		public string PlayedState { get; private set; }
+		public void Play(string stateName) { PlayedState = stateName; }
 	}
 
 	public class ParticleSystem : Component

@@ -13,7 +13,7 @@ namespace TALNETRO
 	/// </summary>
 	public class PlatformPanelManager : Singleton<PlatformPanelManager>
 	{
-		private const string TUTORIAL_COMPLETE_KEY = "BigTimeMiniGameTutorialComplete";
+		private const string TUTORIAL_COMPLETE_KEY = "BigTimeFirstTimeTutorial";
 
 		public SCENE currentScene;
 		public bool isShowTutBar;
@@ -40,7 +40,8 @@ namespace TALNETRO
 		}
 
 		/// <summary>
-		/// One stored flag, also read by the mini-game as TutorialComplete.
+		/// One stored flag, also read by the mini-game as TutorialComplete and by the first-time
+		/// tutorial check at start-up.
 		/// </summary>
 		public bool IsTutorialComplete()
 		{

@@ -246,7 +246,7 @@ namespace TALNETRO.MiniGame
         public override void ForceGameSelectionScene()
         {
             base.ForceGameSelectionScene();
-            JuicyManager.Instance.ShowMap();
+            ShowMap();
         }
 
         /// <summary>
