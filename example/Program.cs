@@ -23,7 +23,7 @@ public static class Program
 		Step("The app starts: login, version check, bundle version, intro", 1f);
 		Console.WriteLine("  backend calls: " + string.Join(" ", server.Requests.Select(r => r.Path)));
 
-		Click("Play", "First run: the platform's tutorial panel's Play starts level 1 with the tutorial", 0.5f);
+		Click("Play", "First run: the platform's tutorial panel's Play starts level 1 with the tutorial", 1.5f);
 		Tap("Tap: the banner closes and the first tutorial step is done", 1.5f);
 		Tap("Tap: the second step is done", 0.5f);
 		Match(Target.RED, 3, "Match 3 red jellies: the last step is done", 0.5f);

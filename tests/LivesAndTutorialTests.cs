@@ -54,11 +54,12 @@ public class LivesAndTutorialTests : GameTest
 		StoreLives(2, 1250);
 		Load(startUp: false);
 		Assert.Equal("4", S.LivesCount.text);
-		Assert.Equal("9" + Min + "09" + Sec, S.LivesTimer.text);
+		// 50 s already count toward the next life; the label runs on the real clock.
+		Assert.Contains(S.LivesTimer.text, new[] { "9" + Min + "09" + Sec, "9" + Min + "08" + Sec });
 		Host.Reset();
 		StoreLives(2, 1770);
 		Load(startUp: false);
-		Assert.Equal("29" + Sec, S.LivesTimer.text);
+		Assert.Contains(S.LivesTimer.text, new[] { "29" + Sec, "28" + Sec });
 		for (int i = 0; i < 5; i++)
 			LifeManager.Instance.LoseLife();
 		Assert.Equal(0, LifeManager.Instance.Lives);
