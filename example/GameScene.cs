@@ -89,10 +89,14 @@ public class GameScene
 		s.TotalScore.boosterImage = Make("Booster", total.transform).AddComponent<Image>();
 		s.TotalScore.inactiveBooster = Make("Inactive", total.transform);
 		s.TotalScore.activeBooster = Make("Active", total.transform, false);
-		foreach (CHARACTER c in Enum.GetValues(typeof(CHARACTER)))
-			typeof(BoosterImageUpdate).GetField("booster" + c).SetValue(s.TotalScore, new Sprite { name = c.ToString() });
-		foreach (BoosterType b in new[] { BoosterType.SUPER, BoosterType.MEGA, BoosterType.EPIC })
-			typeof(BoosterImageUpdate).GetField("booster" + b.ToString()[0] + b.ToString().Substring(1).ToLower()).SetValue(s.TotalScore, new Sprite { name = b.ToString() });
+		s.TotalScore.boosterFrendal = new Sprite { name = "Frendal" };
+		s.TotalScore.boosterFlora = new Sprite { name = "Flora" };
+		s.TotalScore.boosterBoady = new Sprite { name = "Boady" };
+		s.TotalScore.boosterGeorge = new Sprite { name = "George" };
+		s.TotalScore.boosterAyce = new Sprite { name = "Ayce" };
+		s.TotalScore.boosterSuper = new Sprite { name = "SUPER" };
+		s.TotalScore.boosterMega = new Sprite { name = "MEGA" };
+		s.TotalScore.boosterEpic = new Sprite { name = "EPIC" };
 		Host.Set(panels.AddComponent<PanelManager>(), "_panels", panelList);
 		s.AddButton("Pause", root, scene.PauseGame);
 

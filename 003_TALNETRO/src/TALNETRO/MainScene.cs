@@ -6,12 +6,10 @@ namespace TALNETRO
 	/// </summary>
 	public class MainScene : Scene {
 		/// <summary>
-		/// Made once, when the platform starts up.
+		/// The platform's start-up: notifications are registered and received rewards loaded once.
 		/// </summary>
-		private CBGNotificationServices _notificationServices;
-
 		void Start() {
-			_notificationServices = new CBGNotificationServices();
+			new CBGNotificationServices();
 			PlatformOfferRewardsManager.Instance.loadReceivedTicketsForGames();
 			ForegroundManager.Instance.ShowLoader(true, false);
 			NetworkCommunication.Instance.Login();
