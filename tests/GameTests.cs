@@ -163,6 +163,31 @@ public class GameTests : GameTest
 	}
 
 	[Fact]
+	public void APausedTimeLevelHoldsItsClockAndAQuitStopsTheWinsGameOver()
+	{
+		Load();
+		S.Juicy.StartLevel(5);
+		Host.RunSeconds(9f);
+		Assert.Equal("1:10", S.Level.movesText.text);
+		Host.Click(S.Buttons["Pause"]);
+		Host.RunSeconds(80f);
+		Assert.Equal((GameState.Playing, PANEL.PAUSE, "1:10", 5), (S.Level.gameStatus, PanelManager.Instance.type, S.Level.movesText.text, LifeManager.Instance.Lives));
+		Host.Click(S.Buttons["Resume"]);
+		Host.RunSeconds(10f);
+		Assert.Equal("1:00", S.Level.movesText.text);
+		// Quitting during the win banners: the map stays, with no game over behind the quit.
+		S.Juicy.StartLevel(2);
+		Host.RunSeconds(4f);
+		S.Level.Match(Target.GREEN, 20);
+		Assert.Equal(GameState.Win, S.Level.gameStatus);
+		Host.Click(S.Buttons["Pause"]);
+		Host.Click(S.Buttons["Quit"]);
+		Host.RunSeconds(4f);
+		Assert.Equal((PANEL.NONE, true), (PanelManager.Instance.type, S.Juicy.Map.activeSelf));
+		NoScriptErrors();
+	}
+
+	[Fact]
 	public void MetTargetsWinWithBannersAndSoundsThenGameOver()
 	{
 		Load();
@@ -373,13 +398,30 @@ public class GameTests : GameTest
 		Assert.Equal(2, S.Map.GetLevel(3).StarsCount);
 		Assert.True(S.Map.GetLevel(4).IsLocked);
 		SetServerData("1");
-		SetServerData("331");
+		// A tie in length and stars keeps the device's progress.
+		SetServerData("323");
 		Assert.Equal("332", PlayerPrefs.GetString(key));
 		SetServerData("333");
 		Assert.Equal(3, S.Map.GetLevel(3).StarsCount);
 		S.Juicy.UnlockAllLevels();
 		Assert.True(S.Juicy.Map.activeSelf);
 		Assert.DoesNotContain(S.Map.MapLevels, l => l.IsLocked);
+		NoScriptErrors();
+	}
+
+	[Fact]
+	public void AGameOversSubmitBringsTheServersLongerProgressToTheMap()
+	{
+		Load();
+		Server.Progress[Server.Issued.Last().UserId] = "3332";
+		Play(1);
+		S.Level.Match(Target.RED, 25);
+		Host.RunSeconds(3.1f);
+		Assert.Equal("30", Server.Last(BackendServer.SubmitScorePath).Field("progress"));
+		Host.Click(S.Buttons["Levels"]);
+		Assert.Equal(new[] { 3, 3, 3, 2 }, Enumerable.Range(1, 4).Select(n => S.Map.GetLevel(n).StarsCount));
+		Assert.Equal((false, true), (S.Map.GetLevel(4).IsLocked, S.Map.GetLevel(5).IsLocked));
+		Assert.Equal("3332", PlayerPrefs.GetString(S.Mini.GetSaveKey()));
 		NoScriptErrors();
 	}
 

@@ -69,11 +69,6 @@ public class LevelManager : Singleton<LevelManager>
         LevelData data = JsonConvert.DeserializeObject<LevelData[]>(Resources.Load<TextAsset>("Levels").text)[level - 1];
 
         StopTimer();
-        if (ending != null)
-        {
-            StopCoroutine(ending);
-            ending = null;
-        }
 
         gameStatus = GameState.Waiting;
         Score.EncryptedVariable = "0";
@@ -159,7 +154,7 @@ public class LevelManager : Singleton<LevelManager>
 
     private void Update()
     {
-        if (!timerRunning || gameStatus != GameState.Playing)
+        if (!timerRunning || gameStatus != GameState.Playing || TalnetroGameConnector.Instance.Paused)
         {
             return;
         }
@@ -176,9 +171,17 @@ public class LevelManager : Singleton<LevelManager>
         RefreshLimit();
     }
 
+    /// <summary>
+    /// Stops the level: its clock, and a win's pending game over.
+    /// </summary>
     public void StopTimer()
     {
         timerRunning = false;
+        if (ending != null)
+        {
+            StopCoroutine(ending);
+            ending = null;
+        }
     }
 
     /// <summary>
