@@ -118,6 +118,7 @@ public class RewardsTests : GameTest
 		Assert.False(ForegroundManager.Instance.stripPanel.drawMessage.activeSelf);
 		Assert.False(PlayerPrefs.HasKey("BigTimeWinnerPrize"));
 		Assert.Equal(PANEL.GAME_SELECTION, PanelManager.Instance.type);
+		Assert.False(ForegroundManager.Instance.loader.activeSelf);
 	}
 
 	[Fact]

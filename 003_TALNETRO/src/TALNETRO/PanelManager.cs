@@ -45,8 +45,8 @@ namespace TALNETRO
 	}
 
 	/// <summary>
-	/// Opens one panel at a time. currentPanel is the open one (null with NONE); lastPanel is the
-	/// last one opened and stays after it closes.
+	/// Opens one panel at a time; opening one ends any loading. currentPanel is the open one (null
+	/// with NONE); lastPanel is the last one opened and stays after it closes.
 	/// </summary>
 	public class PanelManager : Singleton<PanelManager>
 	{
@@ -64,6 +64,7 @@ namespace TALNETRO
 				currentPanel.gameObject.SetActive(false);
 			}
 
+			ForegroundManager.Instance.HideLoader();
 			currentPanel = panel;
 			type = panelType;
 			if (panel != null)
