@@ -2,10 +2,12 @@
 // answers each call NetworkCommunication makes in the shape NetworkRequest.SetData reads, a JSON
 // array [{"code":N}, data, timestamp] with status 200. It keeps what it is sent and answers from
 // that: the credentials it issued at login, the progress and score of each submit, the bonus
-// credits it granted, and every request with its fields and headers. It checks only what it can:
-// the secret and the digest are built from placeholders, so they are recorded, not checked; the
-// submit and the bonus credit need app credentials it issued, else 412 code 11 (user not logged
-// in). A test forces the next answer of a path with ForceNext (e.g. 200 code 1, 412 code 2, 401, 500).
+// credits it granted, and every request with its fields and headers; the bundle call answers
+// code 1 (an update is available) while the app version it holds is newer than the app's. It
+// checks only what it can: the secret and the digest are built from placeholders, so they are
+// recorded, not checked; the submit and the bonus credit need app credentials it issued, else 412
+// code 11 (user not logged in). A test forces the next answer of a path with ForceNext (e.g. 200
+// code 1, 412 code 2, 401, 500).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -71,7 +73,10 @@ namespace BackendStandIn
 
 		/// <summary>The bundle version call answers with this number.</summary>
 		public int BundleVersion = 1;
-		/// <summary>The version check answers with this; null: the fullversion the app sent.</summary>
+		/// <summary>
+		/// The app version the server holds: the version check answers with it (null: the
+		/// fullversion the app sent), and the bundle call answers code 1 while it is newer.
+		/// </summary>
 		public string AppVersion;
 
 		public readonly List<ReceivedRequest> Requests = new List<ReceivedRequest>();
@@ -262,6 +267,10 @@ namespace BackendStandIn
 					data = AppVersion ?? request.Field("fullversion") ?? "";
 					break;
 				case GetAssetBundlePath:
+					// Code 1: an update is available, the held app version being newer than the app's.
+					Version held, app;
+					if (Version.TryParse(AppVersion, out held) && Version.TryParse(request.Field("fullversion"), out app) && held > app)
+						code = 1;
 					data = BundleVersion;
 					break;
 				case GetTalnetroAdsPath:

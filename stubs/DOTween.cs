@@ -1,7 +1,7 @@
 // Stand-in for DOTween (DG.Tweening): tweens that move their values over the engine's frames on
 // game time. Tweeners (ToAlpha, Transform.DOLocalMoveX/Y, DOScale) take their start value when
 // they begin (after any delay); Sequences place tweens on one timeline (Append, AppendInterval,
-// Insert). SetEase, SetDelay, OnComplete, Kill/DOKill. The default ease is OutQuad, as in DOTween.
+// Insert). SetEase, SetDelay, OnComplete. The default ease is OutQuad, as in DOTween.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,14 +108,6 @@ namespace DG.Tweening
 			return new Tweener(null, () => getter().a, a => { var c = getter(); c.a = a; setter(c); }, endValue, duration);
 		}
 
-		public static int Kill(object targetOrId, bool complete = false)
-		{
-			int n = 0;
-			foreach (var t in tweens.ToList())
-				if (!t.killed && Equals(t.target, targetOrId)) { t.Kill(complete); n++; }
-			return n;
-		}
-
 		public static int KillAll(bool complete = false)
 		{
 			int n = tweens.Count;
@@ -171,7 +163,6 @@ namespace DG.Tweening
 		{
 			return new ScaleTweener(target, endValue, duration);
 		}
-		public static int DOKill(this Transform target, bool complete = false) { return DOTween.Kill(target, complete); }
 	}
 
 	internal sealed class ScaleTweener : Tweener

@@ -209,8 +209,6 @@ public class ComponentTests : GameTest
 		Host.SetScreen(1080, 2340);
 		Make("Resolution").AddComponent<ResolutionManager>();
 		var canvas = Make("GameCanvas", null, false);
-		var canvasRect = (RectTransform)canvas.transform;
-		canvasRect.sizeDelta = new Vector2(1080, 1920);
 		var scaler = canvas.AddComponent<CanvasScaler>();
 		scaler.referenceResolution = new Vector2(1080, 1920);
 		scaler.matchWidthOrHeight = 0.5f;
@@ -229,11 +227,10 @@ public class ComponentTests : GameTest
 		Host.Frame(3);
 		Assert.Equal((0f, 0), (scaler.matchWidthOrHeight, changes));
 		Assert.Contains("GameCanvas", ForegroundManager.Instance.ReadyCanvases);
-		canvasRect.sizeDelta = new Vector2(1080, 2340);
 		Host.Frame();
 		var rect = (RectTransform)panel.transform;
 		Assert.Equal((210f, -210f, Vector3.one, 1), (rect.offsetMin.y, rect.offsetMax.y, panel.transform.localScale, changes));
-		canvasRect.sizeDelta = new Vector2(1080, 2400);
+		Host.SetScreen(1080, 2400);
 		Host.Frame();
 		Assert.Equal((240f, -240f, 2), (rect.offsetMin.y, rect.offsetMax.y, changes));
 

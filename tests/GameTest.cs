@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using BackendStandIn;
 using TALNETRO;
 using UnityEngine;
@@ -51,6 +52,9 @@ public abstract class GameTest : IDisposable
 
 	public void Dispose()
 	{
+		if (Host.PrefsFile != null)
+			File.Delete(Host.PrefsFile);
+		Host.PrefsFile = null;
 		Host.Reset();
 		Server.Stop();
 	}

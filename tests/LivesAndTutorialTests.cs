@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Threading;
 using BackendStandIn;
+using Newtonsoft.Json.Linq;
 using TALNETRO;
 using UnityEngine;
 using Xunit;
@@ -48,17 +50,34 @@ public class LivesAndTutorialTests : GameTest
 		NoScriptErrors();
 	}
 
+	/// <summary>
+	/// The app comes back secondsAway later: the life timestamp the game saved is moved back by
+	/// that time, and the scene loads again from the saved PlayerPrefs.
+	/// </summary>
+	private void Relaunch(int secondsAway)
+	{
+		JObject saved = JObject.Parse(File.ReadAllText(Host.PrefsFile));
+		saved["LifeTimestamp"] = DateTimeOffset.Parse((string)saved["LifeTimestamp"]).AddSeconds(-secondsAway).ToString();
+		File.WriteAllText(Host.PrefsFile, saved.ToString());
+		Host.Reset();
+		Load(startUp: false);
+	}
+
 	[Fact]
 	public void TimeAwayRefillsWholeLivesCarriesTheRestAndLivesStayWithinZeroToFive()
 	{
-		StoreLives(2, 1250);
+		Host.PrefsFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 		Load(startUp: false);
+		for (int i = 0; i < 3; i++)
+			LifeManager.Instance.LoseLife();
+		Relaunch(1250);
 		Assert.Equal("4", S.LivesCount.text);
 		// 50 s already count toward the next life; the label runs on the real clock.
 		Assert.Contains(S.LivesTimer.text, new[] { "9" + Min + "09" + Sec, "9" + Min + "08" + Sec });
-		Host.Reset();
-		StoreLives(2, 1770);
-		Load(startUp: false);
+		LifeManager.Instance.LoseLife();
+		LifeManager.Instance.LoseLife();
+		Relaunch(1720);
+		Assert.Equal("4", S.LivesCount.text);
 		Assert.Contains(S.LivesTimer.text, new[] { "29" + Sec, "28" + Sec });
 		for (int i = 0; i < 5; i++)
 			LifeManager.Instance.LoseLife();

@@ -99,7 +99,7 @@ public class NetworkTests : GameTest
 	[Fact]
 	public void BundleVersionPopupsContinueOrResetAndOpenTheStoreAndLoadedIsSentUntilItSucceeds()
 	{
-		Server.ForceNext(BackendServer.GetAssetBundlePath, 200, 1);
+		Server.AppVersion = "1.2.0";
 		Server.ForceNext(BackendServer.AssetBundleLoadedPath, 412, 5);
 		Load();
 		Assert.Equal(POPUP.VERSION_AVAILABLE, Popup.type);
@@ -109,6 +109,7 @@ public class NetworkTests : GameTest
 		Assert.Equal(PANEL.GAME_SELECTION, PanelManager.Instance.type);
 		Assert.Equal(0, PlayerPrefs.GetInt("BigTimeBundleLoaded"));
 		// The next bundle step sends loaded again; once it succeeded, no more.
+		Server.AppVersion = Constants.FULL_VERSION;
 		Server.BundleVersion = 2;
 		S.Scene.VersionCheckComplete(null);
 		Host.Frame(3);
@@ -166,12 +167,18 @@ public class NetworkTests : GameTest
 		Host.RunSeconds(5);
 		Assert.InRange(Analytics.Events.Count(e => e.name == "NetworkCallErrors"), 8, 11);
 		Assert.Equal(-330f, online.ticketLock.GetComponent<RectTransform>().anchoredPosition.x, 3);
-		Host.Reachability = NetworkReachability.NotReachable;
-		Assert.False(NetworkListener.Instance.AbleToConnectWithNetwork());
 		Constants.SERVER_URL = Server.Start();
 		Host.RunSeconds(1);
 		Assert.False(online.noConnectionAlert1.activeSelf || online.ticketLock.activeSelf);
 		Assert.True(NetworkListener.Instance.AbleToConnectWithNetwork());
+		// A device without network reaches nothing, though the server is up.
+		Host.Reachability = NetworkReachability.NotReachable;
+		int sent = Server.Requests.Count;
+		Host.RunSeconds(21);
+		Assert.True(online.noConnectionAlert1.activeSelf && online.ticketLock.activeSelf);
+		Assert.Equal(sent, Server.Requests.Count);
+		Assert.False(NetworkListener.Instance.AbleToConnectWithNetwork());
+		Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		// Off the main scene no checks are made.
 		Host.Click(S.Buttons["Start"]);
 		Assert.Equal(SCENE.GAME, PlatformPanelManager.Instance.currentScene);

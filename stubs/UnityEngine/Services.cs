@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine: its static services. Time (fixed-step game time), Input (fed by
 // Host.Click/Swipe/Touch), Screen, Debug (lines go to Host.Logs), PlayerPrefs (in memory, Save
-// writes JSON to Host.PrefsFile), Resources (files in the output's Resources/ folder),
-// Application, QualitySettings, Handheld, Network, SystemInfo, NotificationServices (iOS), and
-// the attributes and enums the scripts name.
+// writes JSON to Host.PrefsFile, read back at Host.Reset), Resources (files in the output's
+// Resources/ folder), Application, QualitySettings, Handheld, Network, SystemInfo,
+// NotificationServices (iOS), and the attributes and enums the scripts name.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,6 +92,14 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(Host.PrefsFile)) return;
 			File.WriteAllText(Host.PrefsFile, Newtonsoft.Json.JsonConvert.SerializeObject(values, Newtonsoft.Json.Formatting.Indented));
+		}
+		/// <summary>Reads back what Save wrote to Host.PrefsFile (when set and there), as a relaunch finds it.</summary>
+		internal static void Load()
+		{
+			if (string.IsNullOrEmpty(Host.PrefsFile) || !File.Exists(Host.PrefsFile)) return;
+			foreach (var p in Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Host.PrefsFile)).Properties())
+				values[p.Name] = p.Value.Type == Newtonsoft.Json.Linq.JTokenType.Integer ? (int)p.Value
+					: p.Value.Type == Newtonsoft.Json.Linq.JTokenType.Float ? (float)p.Value : (object)(string)p.Value;
 		}
 	}
 

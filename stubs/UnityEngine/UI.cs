@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's UI and services modules: UnityEngine.Events (UnityEvent),
-// UnityEngine.UI (Image, Text, Button, CanvasScaler: they hold their values, nothing is drawn),
-// UnityEngine.EventSystems.StandaloneInputModule, UnityEngine.U2D.SpriteAtlas (a blank Sprite per
-// name) and UnityEngine.Analytics (CustomEvent logs the event and keeps it in Analytics.Events).
+// UnityEngine.UI (Image, Text, Button: they hold their values, nothing is drawn; CanvasScaler
+// sizes its canvas from the screen), UnityEngine.EventSystems.StandaloneInputModule,
+// UnityEngine.U2D.SpriteAtlas (a blank Sprite per name) and UnityEngine.Analytics (CustomEvent
+// logs the event and keeps it in Analytics.Events).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,10 +53,24 @@ namespace UnityEngine.UI
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 	}
 
-	public class CanvasScaler : Behaviour
+	/// <summary>
+	/// Scale with screen size: each frame its canvas is sized to the screen divided by the scale
+	/// factor 2^lerp(log2(screen width / reference width), log2(screen height / reference
+	/// height), matchWidthOrHeight).
+	/// </summary>
+	public class CanvasScaler : MonoBehaviour
 	{
 		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
 		public float matchWidthOrHeight { get; set; }
+
+		private void Update()
+		{
+			var canvas = transform as RectTransform;
+			if (canvas == null) return;
+			double log = Math.Log2(Screen.width / referenceResolution.x) * (1 - matchWidthOrHeight) + Math.Log2(Screen.height / referenceResolution.y) * matchWidthOrHeight;
+			float scale = (float)Math.Pow(2, log);
+			canvas.sizeDelta = new Vector2(Screen.width / scale, Screen.height / scale);
+		}
 	}
 }
 

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: WWW and WWWForm. A WWW sends a real HTTP request (HttpClient,
 // no proxy) when it is made and is done when the constructor returns: POST when there is data,
-// else GET. error is set only when no answer came (refused, timeout after 10 s); the status line
-// is in responseHeaders["STATUS"], e.g. "HTTP/1.1 412 Precondition Failed".
+// else GET. error is set only when no answer came (refused, timeout after 10 s, or a device
+// without network, Host.Reachability NotReachable, which sends nothing); the status line is in
+// responseHeaders["STATUS"], e.g. "HTTP/1.1 412 Precondition Failed".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -24,6 +25,12 @@ namespace UnityEngine
 
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
+			isDone = true;
+			if (Host.Reachability == NetworkReachability.NotReachable)
+			{
+				error = "Cannot resolve destination host";
+				return;
+			}
 			var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
 			if (postData != null) request.Content = new ByteArrayContent(postData);
 			if (headers != null)
@@ -52,7 +59,6 @@ namespace UnityEngine
 			catch (TaskCanceledException) { error = "Request timeout"; }
 			catch (HttpRequestException e) { error = e.InnerException is System.Net.Sockets.SocketException ? "Cannot connect to destination host" : e.Message; }
 			catch (IOException e) { error = e.Message; }
-			isDone = true;
 		}
 
 		/// <summary>Form-url-encoding: spaces as '+', the rest as %xx.</summary>
