@@ -78,6 +78,22 @@ public class ComponentTests : GameTest
 	}
 
 	[Fact]
+	public void AdForegroundShowsItsOverlayAgainAfterInitOrHide()
+	{
+		var go = Make("AdForeground");
+		var image = go.AddComponent<Image>();
+		var ad = go.AddComponent<TalnetroAdForeground>();
+		ad.Init();
+		ad.Show();
+		Assert.Equal((true, true, 0.8f), (go.activeSelf, image.enabled, image.color.a));
+		ad.Hide();
+		Assert.Equal((false, false), (go.activeSelf, image.enabled));
+		ad.Show();
+		Assert.Equal((true, true), (go.activeSelf, image.enabled));
+		NoScriptErrors();
+	}
+
+	[Fact]
 	public void ColourUIColoursNamedChildrenAndLogsWhatIsMissing()
 	{
 		var strip = ForegroundManager.Instance.stripPanel.transform;
@@ -160,8 +176,14 @@ public class ComponentTests : GameTest
 	{
 		var open = (800f, -800f);
 		var hidden = (1100f, -1100f);
-		Load(beforeAwake: s => AddBars(s, true));
-		Assert.Equal((hidden, true), (Bars(), _button.gameObject.activeSelf));
+		DeemphasizedUI lone = null;
+		Load(beforeAwake: s =>
+		{
+			AddBars(s, true);
+			lone = Bar(s, 800, "_slideDownButton");
+			Host.Set(lone, "_activateButton", null);
+		});
+		Assert.Equal((hidden, true, 1100f), (Bars(), _button.gameObject.activeSelf, lone.transform.localPosition.y));
 		Host.Click(_button);
 		Host.RunSeconds(2.1f);
 		Assert.Equal((open, true), (Bars(), _button.gameObject.activeSelf));
@@ -343,7 +365,10 @@ public class ComponentTests : GameTest
 		Assert.Equal((true, 0.5f), (fx.activeSelf, last.main.simulationSpeed));
 		last.Stop();
 		Host.Frame();
-		Assert.False(fx.activeSelf || fx.GetComponent<ParticleSystem>().IsAlive());
+		Assert.True(fx.activeSelf);
+		fx.GetComponent<ParticleSystem>().Stop();
+		Host.Frame();
+		Assert.False(fx.activeSelf);
 
 		var es = Make("EventSystem", null, false);
 		var input = es.AddComponent<StandaloneInputModule>();

@@ -351,6 +351,8 @@ public class GameTests : GameTest
 		Host.Click(S.Buttons["Retry"]);
 		Host.RunSeconds(4f);
 		S.Level.Match(Target.RED, 10);
+		// The second LEVEL COMPLETE starts where the first did, not raised where it ended.
+		Assert.Equal(0f, S.LevelComplete.transform.localPosition.y);
 		Host.RunSeconds(3f);
 		Assert.Equal(4, S.Map.GetLevel(1).StarsCount);
 		Assert.Equal("4", S.TotalScore.scoreText.text);
@@ -375,7 +377,7 @@ public class GameTests : GameTest
 		S.Level.Match(Target.RED, 25);
 		Host.RunSeconds(3f);
 		S.Mini.GameOver();
-		Assert.Equal("16", S.TotalScore.totalTicket.text);
+		Assert.Equal("48", S.TotalScore.totalTicket.text);
 		Assert.Equal("3x", S.TotalScore.influenceText.text);
 		Assert.True(S.TotalScore.activeBooster.activeSelf);
 		Assert.Equal(1048, Tickets());

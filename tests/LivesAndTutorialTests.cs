@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using BackendStandIn;
@@ -86,6 +87,16 @@ public class LivesAndTutorialTests : GameTest
 			LifeManager.Instance.GainLife();
 		Assert.Equal(5, PlayerPrefs.GetInt("Lives"));
 		Assert.Equal("FULL", S.LivesTimer.text);
+		// A countdown saved under one language and region carries on under another.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		LifeManager.Instance.LoseLife();
+		CultureInfo.CurrentCulture = new CultureInfo("en-US");
+		Host.Reset();
+		Load(startUp: false);
+		CultureInfo.CurrentCulture = culture;
+		Assert.Equal("4", S.LivesCount.text);
+		Assert.Contains(S.LivesTimer.text, new[] { "9" + Min + "59" + Sec, "9" + Min + "58" + Sec });
 		NoScriptErrors();
 	}
 

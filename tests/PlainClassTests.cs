@@ -21,6 +21,8 @@ public class PlainClassTests
 		string nl = Environment.NewLine;
 		Assert.Equal("Rules", page.header);
 		Assert.Equal("Read these." + nl + nl + "1. First" + nl + nl + "2. Second", page.body);
+		page = new ConvertHTMLToString("<body><h1>Steps</h1><ol><li>First</li><li>Second</li></ol></body>");
+		Assert.Equal("1. First" + nl + nl + "2. Second", page.body);
 	}
 
 	[Theory]

@@ -91,9 +91,8 @@ public class AutoActiveParticle : MonoBehaviour
 
 	IEnumerator WaitForParticle()
 	{
-		// Waits only on the last system in the array, so the others may still be playing when all
-		// are cleared.
-		while (_particles[_particles.Length - 1].IsAlive())
+		// Waits until every system in the array has finished before all are cleared.
+		while (System.Array.Exists(_particles, p => p.IsAlive()))
 		{
 			yield return new WaitForEndOfFrame();
 		}

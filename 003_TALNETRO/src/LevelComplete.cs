@@ -7,9 +7,12 @@ public class LevelComplete : Singleton<LevelComplete>
     [SerializeField]
     private Image sprite;
 
+    private Vector3 startPos;
+
     protected override void Awake()
     {
         base.Awake();
+        startPos = transform.localPosition;
         
         // Hidden until Show is called.
         gameObject.SetActive(false);
@@ -18,7 +21,9 @@ public class LevelComplete : Singleton<LevelComplete>
     public void Show()
     {
         gameObject.SetActive(true);
-        // Scale and alpha are reset because the previous run ended shrunk and transparent.
+        // Scale, alpha and position are reset because the previous run ended shrunk, transparent
+        // and raised.
+        transform.localPosition = startPos;
         transform.localScale = Vector3.one * 0.3f;
         sprite.color = new Color(1, 1, 1, 1);
 

@@ -1,6 +1,7 @@
 using System.Collections;
 using System;
 using System.Text;
+using System.Globalization;
 using UnityEngine;
 using TALNETRO;
 using Random = UnityEngine.Random;
@@ -90,8 +91,8 @@ public class LifeManager : Singleton<LifeManager>
                 now -= TimeSpan.FromSeconds(secondsElapsed);
 
                 Debug.Log("LifeManager::BeginTimer Reset timer");
-                // This string must parse back with DateTimeOffset.Parse in TimerRoutine.
-                PlayerPrefs.SetString("LifeTimestamp", now.ToString());
+                // Saved in the invariant culture, which TimerRoutine parses it back with.
+                PlayerPrefs.SetString("LifeTimestamp", now.ToString(CultureInfo.InvariantCulture));
                 PlayerPrefs.Save();
             }else{
                 Debug.Log("LifeManager::BeginTimer Continuing previous timer");
@@ -111,7 +112,7 @@ public class LifeManager : Singleton<LifeManager>
 
     private IEnumerator TimerRoutine()
     {
-        DateTimeOffset startTime = DateTimeOffset.Parse(PlayerPrefs.GetString("LifeTimestamp"));
+        DateTimeOffset startTime = DateTimeOffset.Parse(PlayerPrefs.GetString("LifeTimestamp"), CultureInfo.InvariantCulture);
 
         TimeSpan timePassed = DateTimeOffset.Now - startTime;
         // Time spent with the app closed counts too, so on resume this can already be past one

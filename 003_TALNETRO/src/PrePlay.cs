@@ -50,6 +50,7 @@ public class PrePlay : Singleton<PrePlay>
 			worldPos = gameCamera.ViewportToWorldPoint(new Vector3(.5f, 1.2f, 10f));
 			banner.position = new Vector3(banner.position.x, worldPos.y, banner.position.z);
 		}
+		float startY = banner.localPosition.y;
 		cloud.localPosition = new Vector3(-1200f, 0f, 0f);
 		description.transform.localPosition = new Vector3(1200f, 0f, 0f);
 
@@ -79,7 +80,7 @@ public class PrePlay : Singleton<PrePlay>
 			yield return null;
 		}
 		AudioManager.Play("SFX/BannerOut", SoundType.SFX, 1f, pitch: 2f, echo: 2f, lowpass: 1f);
-		banner.DOLocalMoveY(worldPos.y, .5f).SetEase(Ease.InCirc);
+		banner.DOLocalMoveY(startY, .5f).SetEase(Ease.InCirc);
 		description.transform.DOLocalMoveX(1200f, .5f).SetEase(Ease.InQuad);
 		cloud.DOLocalMoveX(-1200f, .5f).SetEase(Ease.InQuad);
 		yield return new WaitForSeconds(.5f);

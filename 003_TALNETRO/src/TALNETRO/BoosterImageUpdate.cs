@@ -67,14 +67,12 @@ namespace TALNETRO {
 					if (boosterTime != null) {
 						boosterTime.text = "0:00";
 					}
-					// Sized before the sprite is swapped, so the native size comes from whichever
-					// sprite was shown before.
-					boosterImage.SetNativeSize ();
 					if (boosterFrendal == null) {
 						boosterImage.gameObject.SetActive (false);
 					} else {
 						boosterImage.gameObject.SetActive (true);
 						boosterImage.sprite = boosterFrendal;
+						boosterImage.SetNativeSize ();
 					}
 					if (inactiveBooster != null) {
 						inactiveBooster.SetActive (true);

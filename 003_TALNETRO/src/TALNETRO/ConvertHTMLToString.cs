@@ -56,9 +56,8 @@ namespace TALNETRO
 			bodyText = bodyText.Replace (UNDERLINE_TAG_START, string.Empty).Trim ();
 			bodyText = bodyText.Replace (UNDERLINE_TAG_END, string.Empty).Trim ();
 
-			// Empty pieces are dropped, so a body opening with li makes its first item the
-			// unnumbered lead text.
-			string[] order = bodyText.Split (new string[]{ NUM_TAG_START }, System.StringSplitOptions.RemoveEmptyEntries);
+			// A body opening with li has empty lead text, so its first item is still numbered 1.
+			string[] order = bodyText.Split (new string[]{ NUM_TAG_START }, System.StringSplitOptions.None);
 			Debug.Log ("order.Length = " + order.Length);
 			for (int i = 0; i < order.Length; i++) {
 				if (i == 0) {
@@ -68,6 +67,7 @@ namespace TALNETRO
 					_body += System.Environment.NewLine + System.Environment.NewLine + i.ToString () + ". " + order [i].Trim ();
 				}
 			}
+			_body = _body.TrimStart ();
 		}
 
 		public string header { get { return _header; } }

@@ -55,9 +55,9 @@ namespace TALNETRO {
 					// Move to the open position
 					_myRect.anchoredPosition3D = _openPos;
 
-					// Throws when _activateButton is unset; _hiddenPos then stays at zero.
-					if (_activateButton.GetComponent<RectTransform>() != null) {
-						float activateButtonHeight = _activateButton.GetComponent<RectTransform>().sizeDelta.y;
+					// Without an activate button there is no button height to allow for.
+					if (_activateButton == null || _activateButton.GetComponent<RectTransform>() != null) {
+						float activateButtonHeight = _activateButton == null ? 0 : _activateButton.GetComponent<RectTransform>().sizeDelta.y;
 						// Find screen reference resolution
 						Vector2 screenRef = ResolutionManager.Instance.ReferenceResolution;
 						// Check if the screen is longer than the reference resolution
@@ -148,13 +148,12 @@ namespace TALNETRO {
 				// Move opening or closing
 				if (_slideIn) {
 					if (!CheckSlideInComplete()) {
-						// Translate works in world space while completion checks use
-						// anchoredPosition, so canvas scale sets the real speed.
-						gameObject.transform.Translate(_slideInDirection * _speed * Time.deltaTime);
+						// Moved in anchored units, as the completion checks and the speed are.
+						_myRect.anchoredPosition3D += _slideInDirection * _speed * Time.deltaTime;
 					}
 				} else if (_slideOut) {
 					if (!CheckSlideOutComplete()) {
-						gameObject.transform.Translate(-1.0f * _slideInDirection * _speed * Time.deltaTime);
+						_myRect.anchoredPosition3D += -1.0f * _slideInDirection * _speed * Time.deltaTime;
 					}
 				}
 

@@ -107,6 +107,7 @@ namespace TALNETRO
 		}
 		private void OnDestroy () {
             CleanupEvents();
+            NetworkCommunication.OnGetBundleVersion -= GetAssetBundle;
         }
 
 		/// <summary>

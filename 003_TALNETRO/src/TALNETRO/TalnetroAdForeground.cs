@@ -51,6 +51,7 @@ namespace TALNETRO
 			c.a = _startAlpha;
 			backOverlay.color = c;
 			backOverlay.enabled = true;
+			gameObject.SetActive(true);
 		}
 
 		/// <summary>

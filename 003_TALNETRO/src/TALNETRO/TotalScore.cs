@@ -47,7 +47,7 @@ namespace TALNETRO
 			_totalTicket = inGameScoreTickets * _boosterInfluence;			
 
 			//Show the total tickets
-			totalTicket.text = Conversion.AddCommas(inGameScoreTickets);
+			totalTicket.text = Conversion.AddCommas(_totalTicket);
 		}
 	}
 }

@@ -497,7 +497,9 @@ namespace TALNETRO.MiniGame
         {
             matched = false;
             Debug.Log("Waiting for match");
-            // Listener is removed once matched so later matches do not touch the flag.
+            // Listener is removed once matched so later matches do not touch the flag; one left by
+            // a wait that was stopped is removed first so it is never registered twice.
+            Messenger.RemoveListener("MatchedJellies", MatchedJellies);
             Messenger.AddListener("MatchedJellies", MatchedJellies);
 
             do
