@@ -107,10 +107,9 @@ namespace LanlaTix
         {
             get
             {
-                string output = _url + "|IPAddress=" + Network.player.ipAddress +
+                return _url + "|IPAddress=" + Network.player.ipAddress +
                     "|version=" + Constants.FULL_VERSION + "|statusCode=" + _statusCode + "|responseCode=" + _responseCode +
                     "|platform=" + Constants.OS + "|" + _params;
-                return output;
             }
         }
 
@@ -321,8 +320,7 @@ namespace LanlaTix
         {
             // STATUS holds the status line, e.g. "HTTP/1.1 412 Precondition Failed", and the
             // second token gives 412. int.Parse throws when that token is not a number.
-            string[] splitString = statusValue.Split(' ');
-            SetData(responseRaw, int.Parse(splitString[1]));
+            SetData(responseRaw, int.Parse(statusValue.Split(' ')[1]));
         }
 
         /// <summary>
@@ -587,10 +585,9 @@ namespace LanlaTix
 
             if (_www != null)
             {
-                // Here isDone is true while the transfer is unfinished. The spinner covers
-                // disposing an unfinished transfer.
-                bool isDone = !_www.isDone;
-                if (isDone)
+                // The spinner covers disposing an unfinished transfer.
+                bool isUnfinished = !_www.isDone;
+                if (isUnfinished)
                 {
                     Handheld.SetActivityIndicatorStyle(AndroidActivityIndicatorStyle.Small);
                     Handheld.StartActivityIndicator();
@@ -599,7 +596,7 @@ namespace LanlaTix
                 _www.Dispose();
                 _www = null;
 
-                if (isDone)
+                if (isUnfinished)
                 {
                     Handheld.StopActivityIndicator();
                 }

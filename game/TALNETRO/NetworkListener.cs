@@ -32,8 +32,7 @@ namespace TALNETRO
                     _instance = FindObjectOfType(typeof(NetworkListener)) as NetworkListener;
                     if (_instance == null)
                     {
-                        var gType = new GameObject("NetworkListener");
-                        _instance = gType.AddComponent<NetworkListener>();
+                        _instance = new GameObject("NetworkListener").AddComponent<NetworkListener>();
                     }
                 }
                 return _instance;
@@ -182,11 +181,11 @@ namespace TALNETRO
                                             if (ticketText[index].ToString().IndexOf("1") != -1 ||
                                                 ticketText[index].ToString().IndexOf(",") != -1)
                                             {
-                                                strLen += (float)(fontSize * fontAspectRatio * 0.5f);
+                                                strLen += fontSize * fontAspectRatio * 0.5f;
                                             }
                                             else
                                             {
-                                                strLen += (float)(fontSize * fontAspectRatio);
+                                                strLen += fontSize * fontAspectRatio;
                                             }
                                         }
                                     }
