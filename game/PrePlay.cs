@@ -93,7 +93,7 @@ public class PrePlay : Singleton<PrePlay>
 
 		if (type == Target.STARS)
 		{
-			int rStar = (int)(Singleton<LevelManager>.Instance.starsTargetCount);
+			int rStar = Singleton<LevelManager>.Instance.starsTargetCount;
 			if (rStar == 1)
 			{
 				description.text = "Get 1 Star!";

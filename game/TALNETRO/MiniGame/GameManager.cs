@@ -311,8 +311,7 @@ namespace TALNETRO.MiniGame
                 int score = 0;
                 foreach (MapLevel lvl in unlockedLevels)
                 {
-                    int starsCount = lvl.StarsCount;
-                    score += starsCount;
+                    score += lvl.StarsCount;
                 }
 
                 IncreaseScore(score);
@@ -394,7 +393,7 @@ namespace TALNETRO.MiniGame
             // Writes one star digit per level from 1 up to the first locked level, so the string
             // length equals the unlocked count; levels 1 to 100 must all exist or GetLevel returns
             // null here.
-            for(int i = 1; i <= 100; i++)
+            for(int i = 1; i <= JuicyManager.MAX_LEVELS; i++)
             {
                 MapLevel level = LevelsMap.Instance.GetLevel(i);
                 if(level.IsLocked == false)
@@ -466,7 +465,7 @@ namespace TALNETRO.MiniGame
             lastIndex++;
 
             // Every later level up to 100 is reset to locked with 0 stars.
-            for(; lastIndex <= 100; lastIndex++)
+            for(; lastIndex <= JuicyManager.MAX_LEVELS; lastIndex++)
             {
                 MapLevel level = LevelsMap.Instance.GetLevel(lastIndex);
                 level.UpdateState(0, true);               
