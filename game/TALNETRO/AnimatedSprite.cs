@@ -71,11 +71,11 @@ namespace TALNETRO
 					//keep track of the amount of frames
 					_frameCount++;
 					_deltaTime += Time.deltaTime;
-					float tempFPS = 1f / framePerSec;
-					if (_deltaTime > tempFPS)
+					float secondsPerFrame = 1f / framePerSec;
+					if (_deltaTime > secondsPerFrame)
 					{
 						_frameCount = 0;
-						_deltaTime -= tempFPS;
+						_deltaTime -= secondsPerFrame;
 						_index++;
 						if (isLoop)
 						{

@@ -73,12 +73,12 @@ namespace TALNETRO
             EndOffer();
         }
 
-        private void onSaveMomentFinishedEvent(bool flag)
+        private void onSaveMomentFinishedEvent(bool hasPoptart)
         {
-            Debug.Log("onSaveMomentFinishedEvent ---- " + flag);
+            Debug.Log("onSaveMomentFinishedEvent ---- " + hasPoptart);
             // A saved moment with a reward shows the poptart; otherwise the offer ends without
             // tickets.
-            if(flag)
+            if(hasPoptart)
             {
                 Kiip.showPoptart();
             }

@@ -49,14 +49,12 @@ namespace TALNETRO {
 					if (image != null) {
 						// The current colour is passed in, presumably the fallback when the key
 						// has no entry.
-						Color colChosen = CustomUIDataManager.Instance.GetColourForElementID(_customUIKey, image.color);
-						image.color = colChosen;
+						image.color = CustomUIDataManager.Instance.GetColourForElementID(_customUIKey, image.color);
 					} else Debug.LogFormat("ColourUI::ColourObject - {0} does not have a image component", _customUIKey);
 				} else if(_uiType == CustomUITypes.TEXT) {
 					var text = transChosen.GetComponent<Text>();
 					if (text != null) {
-						Color colChosen = CustomUIDataManager.Instance.GetColourForElementID(_customUIKey, text.color);
-						text.color = colChosen;
+						text.color = CustomUIDataManager.Instance.GetColourForElementID(_customUIKey, text.color);
 					} else Debug.LogFormat("ColourUI::ColourObject - {0} does not have a text component", _customUIKey);
 				}
 			}

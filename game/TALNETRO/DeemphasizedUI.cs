@@ -174,8 +174,7 @@ namespace TALNETRO {
 							// as a swipe for a top panel.
 							if(_downPos.y > Screen.height * 0.70f) {
 								Vector3 upPos = Input.mousePosition;
-								Vector3 calculated = upPos - _downPos;
-								Vector3 clamped = calculated;
+								Vector3 clamped = upPos - _downPos;
 								clamped.Normalize();
 								// Snaps a mostly vertical swipe to exactly -1 or 1 so it can match
 								// a unit slide direction.
@@ -208,8 +207,7 @@ namespace TALNETRO {
 							// opening upwards uses upward to open.
 							if(_downPos.y < Screen.height * 0.30f) {
 								Vector3 upPos = Input.mousePosition;
-								Vector3 calculated = upPos - _downPos;
-								Vector3 clamped = calculated;
+								Vector3 clamped = upPos - _downPos;
 								clamped.Normalize();
 								if(Math.Abs(_slideInDirection.y) == 1 && Math.Abs(clamped.y) > 0.5) {
 									// Force direction

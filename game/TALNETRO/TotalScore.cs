@@ -33,10 +33,10 @@ namespace TALNETRO
 			if (scoreText.text.Length > 3)
 			{
 				//grab all the extra characters
-				float currentCharCount = 4.5f / scoreText.text.Length;
+				float sizeScale = 4.5f / scoreText.text.Length;
 				// Size scales by 4.5 over the text length; with "12,345" (6 chars) it is ceil(110
 				// * 0.75) = 83. Text of 3 chars or fewer keeps its current size.
-				int updatedSize = Mathf.CeilToInt(startValue * currentCharCount);
+				int updatedSize = Mathf.CeilToInt(startValue * sizeScale);
 				scoreText.fontSize = updatedSize;
 			}
 
