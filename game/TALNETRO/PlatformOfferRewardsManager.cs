@@ -139,9 +139,9 @@ namespace TALNETRO
 
             if(receivedTicketString != string.Empty)
             {
-                string encryptReceivedTicketLists = Encryption.Decrypt("<ENCRYPTION_KEY>", "<APP_KEY>", receivedTicketString);
+                string decryptedTicketString = Encryption.Decrypt("<ENCRYPTION_KEY>", "<APP_KEY>", receivedTicketString);
 
-                string[] ticketList = encryptReceivedTicketLists.Split(',');
+                string[] ticketList = decryptedTicketString.Split(',');
 
                 if(ticketList.Length > 0)
                 {
@@ -163,7 +163,7 @@ namespace TALNETRO
         /// </summary>
         public long GetReward()
         {
-            int adsId = 18;
+            int adsId = ExclusiveConstants.MINIGAME_REWARD_INDEX;
 
             if(_receivedTicketList.Contains(adsId))
             {
@@ -227,7 +227,7 @@ namespace TALNETRO
 
         public string GetBonusEventID()
         {
-            int adsId = 18;
+            int adsId = ExclusiveConstants.MINIGAME_REWARD_INDEX;
 
             if(_receivedTicketList.Contains(adsId) || !NetworkListener.Instance.AbleToConnectWithNetwork(false))
             {
@@ -239,7 +239,7 @@ namespace TALNETRO
 
         public string GetBonusEventCode()
         {
-            int adsId = 18;
+            int adsId = ExclusiveConstants.MINIGAME_REWARD_INDEX;
 
             if(_receivedTicketList.Contains(adsId) || !NetworkListener.Instance.AbleToConnectWithNetwork(false))
             {
@@ -257,7 +257,7 @@ namespace TALNETRO
             {
                 // Recording id 18 comes before the balance change and gates it: a second success
                 // callback finds 18 already present, gets false, and adds no second bonus.
-                bNeedToUpdateTicket = updateReceivedTickets(18.ToString());
+                bNeedToUpdateTicket = updateReceivedTickets(ExclusiveConstants.MINIGAME_REWARD_INDEX.ToString());
 
                 if(bNeedToUpdateTicket)
                 {
@@ -312,7 +312,7 @@ namespace TALNETRO
 
         public void AddRewardToUserData()
         {
-            updateReceivedTickets(18.ToString());
+            updateReceivedTickets(ExclusiveConstants.MINIGAME_REWARD_INDEX.ToString());
         }
     }
 }

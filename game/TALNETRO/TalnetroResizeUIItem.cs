@@ -14,10 +14,10 @@ namespace TALNETRO
 				Vector2 cameraCoords = Vector2.zero;
 				if(useParticleCam && ForegroundManager.Instance.ParticleCameraCanvas != null)
 				{
-					RectTransform myRect = ForegroundManager.Instance.ParticleCameraCanvas.GetComponent<RectTransform>();
-					if(myRect != null)
+					RectTransform canvasRect = ForegroundManager.Instance.ParticleCameraCanvas.GetComponent<RectTransform>();
+					if(canvasRect != null)
 					{
-						cameraCoords = myRect.sizeDelta;
+						cameraCoords = canvasRect.sizeDelta;
 						Vector2 talnetroCoords = ResolutionManager.Instance.ReferenceResolution;
 						float widthRatio = talnetroCoords.x / cameraCoords.x;
 						float heightRatio = talnetroCoords.y / cameraCoords.y;
